@@ -418,14 +418,13 @@ namespace BrasaVel
 
         if (_drawLines)
         {
-         // Width and Height are used here, not width and height. On a resize they are still the
-         // old size while the bitmaps are new, so the dateline is scaled to the previous
-         // dimensions.
-         float yMultiplier = (float)Height / 180;
-         float xMultiplier = (float)Width / 360;
+         // The dateline is scaled to width and height, the size being drawn; Width and Height
+         // still hold the previous frame's size here.
+         float yMultiplier = (float)height / 180;
+         float xMultiplier = (float)width / 360;
 
-         int halfHeight = Height / 2;
-         int halfWidth = Width / 2;
+         int halfHeight = height / 2;
+         int halfWidth = width / 2;
 
          using (Pen zonePen = new Pen(_mainColor, 2))
          {
@@ -438,7 +437,7 @@ namespace BrasaVel
            // Western longitudes are moved into 180..360 so the dateline stays in one continuous
            // band. For example, -169.25 becomes 190.75, which at width 3600 maps to x = 1801 +
            // 1907 = 3708. DrawLineHorizontalWrap is then handed that position beyond the right
-           // edge along with Width.
+           // edge along with width.
            if (lon1 < 0)
            {
             lon1 = 360 + lon1;
@@ -454,7 +453,7 @@ namespace BrasaVel
            int x2 = halfWidth + 1 + (int)(lon2 * xMultiplier);
            int y2 = halfHeight - (int)(IdlLat[ix + 1] * yMultiplier);
 
-           Utils.DrawLineHorizontalWrap(zonePen, x1, y1, x2, y2, graphicsX, Width);
+           Utils.DrawLineHorizontalWrap(zonePen, x1, y1, x2, y2, graphicsX, width);
           }
          }
         }

@@ -1,0 +1,8 @@
+namespace BrasaVel
+{
+ public enum EarthTheme
+ {
+  Natural,
+  TimeZones
+ }
+}
