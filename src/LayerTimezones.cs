@@ -738,6 +738,8 @@ namespace BrasaVel
        Utils.DrawStringHorizontalWrap(stampLabel, renderFont, textBrush, layoutRect, sf, renderGraphics, Width);
        markX += markInterval;
       }
+
+      sf.Dispose();
      }
     }
    }
