@@ -317,8 +317,8 @@ namespace BrasaVel
    {
     // Alpha is the inverse of the transparency percent: 85% gives 255 - (int)(216.75) = 39, 65%
     // gives 255 - 165 = 90, 0% gives 255, and 100% gives 0.
-    int international = 255 - (int)(255.0F * ((float)_internationalTransparencyPercent / 100));
-    int country = 255 - (int)(255.0F * ((float)_countryTransparencyPercent / 100));
+    int internationalAlpha = 255 - (int)(255.0F * ((float)_internationalTransparencyPercent / 100));
+    int countryAlpha = 255 - (int)(255.0F * ((float)_countryTransparencyPercent / 100));
 
     Dictionary<float, Color> zoneColors = new Dictionary<float, Color>(Zones.Length);
     {
@@ -367,7 +367,7 @@ namespace BrasaVel
       // its pixels fall through to the stripe and line layer.
       if (zoneColors.ContainsKey(numHrs))
       {
-       Color mapColor = Color.FromArgb(country, zoneColors[numHrs]);
+       Color mapColor = Color.FromArgb(countryAlpha, zoneColors[numHrs]);
        // Add throws if two zone names in the XML share one map colour, because both would try to
        // insert the same key.
        matchedColors.Add(sourceMap[zone], mapColor);
@@ -378,11 +378,11 @@ namespace BrasaVel
       }
 
       var cutovers = item.GetCutoverWindows(dateTime, plus1Year);
-      foreach (DateTime x in cutovers)
+      foreach (DateTime cutover in cutovers)
       {
-       if (x < _nextCutover)
+       if (cutover < _nextCutover)
        {
-        _nextCutover = x;
+        _nextCutover = cutover;
        }
       }
      }
@@ -390,13 +390,13 @@ namespace BrasaVel
 
     using (Bitmap image = new Bitmap(width, height, PixelFormat.Format32bppArgb))
     {
-     using (Bitmap mask1 = new Bitmap(width, height, PixelFormat.Format32bppArgb))
+     using (Bitmap keyMask = new Bitmap(width, height, PixelFormat.Format32bppArgb))
      {
-      using (Bitmap mask2 = new Bitmap(width, height, PixelFormat.Format32bppArgb))
+      using (Bitmap stripeMask = new Bitmap(width, height, PixelFormat.Format32bppArgb))
       {
        using (Bitmap colorMap = (Bitmap)Bitmap.FromFile(_timezoneColorMapPath))
        {
-        using (Graphics maskGraphics = Graphics.FromImage(mask1))
+        using (Graphics maskGraphics = Graphics.FromImage(keyMask))
         {
          // SourceCopy and NearestNeighbor scaling keep the key colours exact. Blended or
          // interpolated pixels would not match any entry in matchedColors.
@@ -408,13 +408,13 @@ namespace BrasaVel
         }
        }
 
-       using (Graphics graphicsX = Graphics.FromImage(mask2))
+       using (Graphics stripeGraphics = Graphics.FromImage(stripeMask))
        {
-        graphicsX.CompositingMode = CompositingMode.SourceOver;
-        graphicsX.CompositingQuality = CompositingQuality.HighQuality;
-        graphicsX.InterpolationMode = InterpolationMode.HighQualityBicubic;
-        graphicsX.SmoothingMode = SmoothingMode.HighQuality;
-        graphicsX.FillRectangle(Brushes.Transparent, 0, 0, width, height);
+        stripeGraphics.CompositingMode = CompositingMode.SourceOver;
+        stripeGraphics.CompositingQuality = CompositingQuality.HighQuality;
+        stripeGraphics.InterpolationMode = InterpolationMode.HighQualityBicubic;
+        stripeGraphics.SmoothingMode = SmoothingMode.HighQuality;
+        stripeGraphics.FillRectangle(Brushes.Transparent, 0, 0, width, height);
 
         if (_drawLines)
         {
@@ -453,7 +453,7 @@ namespace BrasaVel
            int x2 = halfWidth + 1 + (int)(lon2 * xMultiplier);
            int y2 = halfHeight - (int)(IdlLat[ix + 1] * yMultiplier);
 
-           Utils.DrawLineHorizontalWrap(zonePen, x1, y1, x2, y2, graphicsX, width);
+           Utils.DrawLineHorizontalWrap(zonePen, x1, y1, x2, y2, stripeGraphics, width);
           }
          }
         }
@@ -462,7 +462,7 @@ namespace BrasaVel
         // centred on its whole-hour meridian. The loop runs 25 times, from -12 to 12, so that the
         // half column cut off at the left edge reappears at the right. Both ends use the +12
         // colour.
-        float zoneWidth = mask1.Width / 24.0F;
+        float zoneWidth = keyMask.Width / 24.0F;
         float x = -(zoneWidth / 2);
         for (float zoneOffset = -12; zoneOffset < 13; zoneOffset += 1)
         {
@@ -476,11 +476,11 @@ namespace BrasaVel
           zoneColor = zoneColors[zoneOffset];
          }
 
-         using (SolidBrush zoneBrush = new SolidBrush(Color.FromArgb(international, zoneColor)))
+         using (SolidBrush zoneBrush = new SolidBrush(Color.FromArgb(internationalAlpha, zoneColor)))
          {
           if (_drawInternationalZones)
           {
-           graphicsX.FillRectangle(zoneBrush, x, 0, zoneWidth, mask1.Height);
+           stripeGraphics.FillRectangle(zoneBrush, x, 0, zoneWidth, keyMask.Height);
           }
          }
 
@@ -488,7 +488,7 @@ namespace BrasaVel
          {
           using (Pen zonePen = new Pen(_mainColor))
           {
-           graphicsX.DrawLine(zonePen, x, 0, x, mask1.Height);
+           stripeGraphics.DrawLine(zonePen, x, 0, x, keyMask.Height);
           }
          }
 
@@ -498,7 +498,7 @@ namespace BrasaVel
 
           using (SolidBrush zoneBrush = new SolidBrush(zoneColor))
           {
-           graphicsX.FillRectangle(zoneBrush, legendRect);
+           stripeGraphics.FillRectangle(zoneBrush, legendRect);
           }
          }
 
@@ -513,15 +513,15 @@ namespace BrasaVel
        {
         for (int iy = 0; iy < height; iy++)
         {
-         Color col1 = mask1.GetPixel(ix, iy);
+         Color keyColor = keyMask.GetPixel(ix, iy);
 
-         if (matchedColors.ContainsKey(col1) && _drawCountryZones)
+         if (matchedColors.ContainsKey(keyColor) && _drawCountryZones)
          {
-          image.SetPixel(ix, iy, matchedColors[col1]);
+          image.SetPixel(ix, iy, matchedColors[keyColor]);
          }
          else
          {
-          image.SetPixel(ix, iy, mask2.GetPixel(ix, iy));
+          image.SetPixel(ix, iy, stripeMask.GetPixel(ix, iy));
          }
         }
        }
