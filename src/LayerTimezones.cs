@@ -270,8 +270,7 @@ namespace BrasaVel
    val = desktateKey.GetValue("DrawZones");
    if (val != null)
    {
-    int iVal = (int)val;
-    this.Enabled = iVal != 0;
+    Enabled = (int)val != 0;
    }
 
    val = desktateKey.GetValue("ColorZones");
@@ -301,19 +300,9 @@ namespace BrasaVel
 
   public override void PrepareToRender(int width, int height, DateTime dateTime, bool forceUpdate, ExclusiveRectangleList exclusiveRectangleList)
   {
-
-   bool draw;
-
-   draw = false;
-
    // Width and Height still hold the previous size here, because the base PrepareToRender, which
    // runs at the end, updates them. Comparing against them detects a resize.
    if (_settingsDirty | forceUpdate | width != Width | height != Height | dateTime >= _nextCutover | !File.Exists(_currentImagePath))
-   {
-    draw = true;
-   }
-
-   if (draw == true)
    {
     // Alpha is the inverse of the transparency percent: 85% gives 255 - (int)(216.75) = 39, 65%
     // gives 255 - 165 = 90, 0% gives 255, and 100% gives 0.
@@ -394,7 +383,7 @@ namespace BrasaVel
      {
       using (Bitmap stripeMask = new Bitmap(width, height, PixelFormat.Format32bppArgb))
       {
-       using (Bitmap colorMap = (Bitmap)Bitmap.FromFile(_timezoneColorMapPath))
+       using (Image colorMap = Image.FromFile(_timezoneColorMapPath))
        {
         using (Graphics maskGraphics = Graphics.FromImage(keyMask))
         {
@@ -691,7 +680,7 @@ namespace BrasaVel
   {
    if (File.Exists(_currentImagePath) == true)
    {
-    using (Bitmap bmp = (Bitmap)Bitmap.FromFile(_currentImagePath))
+    using (Image bmp = Image.FromFile(_currentImagePath))
     {
      renderGraphics.DrawImage(bmp, 0, 0, Width, Height);
     }
